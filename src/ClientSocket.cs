@@ -82,7 +82,7 @@ public class clientSocket : TcpClient
                 // The offset is read once and cached in flgInMeiguo. Hours truncates toward zero,
                 // so an offset of -9:30 counts as -9. Offsets from -5 to -10 inclusive set the
                 // flag.
-                int x = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Hours;
+                int x = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
                 if(x <= -5 && x >= -10)
                 {
                     flgInMeiguo = 1;
