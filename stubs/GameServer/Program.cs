@@ -35,7 +35,7 @@ while (true)
                 stream.Write(reply);
             }
         }
-        catch (Exception ex) when (ex is IOException || ex is EndOfStreamException)
+        catch (IOException)
         {
             Console.WriteLine("client gone");
         }
