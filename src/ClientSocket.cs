@@ -348,11 +348,17 @@ public class clientSocket : TcpClient
         System.Threading.Thread.Sleep(clientSocket.ConnectTimeOut);
         // finishState is the handshake between this timeout thread and AsyncConnect. Whichever
         // sets it to 1 first reports the result through onConnected.
-        if (client != null && !client.Connected && client.finishState == 0)
+        if (client != null && !client.Connected && Interlocked.CompareExchange(ref client.finishState, 1, 0) == 0)
         {
-            client.finishState = 1;
             onConnected(client);
-            client.EndConnect(Result);
+            // The failure is already reported: a connect that fails later throws here, and is let go.
+            try
+            {
+                client.EndConnect(Result);
+            }
+            catch
+            {
+            }
             client.Close();
         }
     } 
@@ -528,6 +534,7 @@ public class clientSocket : TcpClient
             {
             }
             MsgSendOrder = 0;
+            finishState = 0;
             if (ipAddress != null)
             {
                 lastResult = BeginConnect(ipAddress, Port, new AsyncCallback(AsyncConnect), this);
@@ -551,16 +558,21 @@ public class clientSocket : TcpClient
     {
         clientSocket clientSock = (clientSocket)ias.AsyncState;
         // The timeout thread already reported the failure, so this late completion only finishes
-        // and closes the socket without reporting again.
-        if (clientSock.finishState == 1)
+        // and closes the socket without reporting again, whether it succeeded or failed.
+        if (Interlocked.CompareExchange(ref clientSock.finishState, 1, 0) == 1)
         {
-            clientSock.EndConnect(ias);
+            try
+            {
+                clientSock.EndConnect(ias);
+            }
+            catch
+            {
+            }
             clientSock.Close();
             
         }
         else
         {
-            clientSock.finishState = 1;
             try
             {
                 clientSock.EndConnect(ias);
@@ -611,19 +623,23 @@ public class clientSocket : TcpClient
     private void read_callback(IAsyncResult ar)
     {
         StateObject so = (StateObject)ar.AsyncState;
-        NetworkStream stream = GetStream();
+        NetworkStream stream = NetStream;
         int startIndex;
-        // Once DisConnect has cleared workSocket, a pending read is only completed here and is not
-        // re-armed.
+        // Once DisConnect has cleared workSocket (and NetStream), a pending read is only completed
+        // here and is not re-armed. A dropped connection's error is reported; the disposed stream
+        // left by DisConnect is not an error.
         if (so.workSocket == null || !so.workSocket.Connected)
         {
             try
             {
                 stream.EndRead(ar);
             }
+            catch (IOException ex)
+            {
+                onSocketError(this, ex.Message);
+            }
             catch (Exception)
             {
-                throw;
             }
         }
         else
@@ -650,14 +666,23 @@ public class clientSocket : TcpClient
             {
                 onSocketError(this, ex.Message + "  SocketErrorCode=" + ex.SocketErrorCode + "   NativeErrorCode" + ex.NativeErrorCode + "  ErrorCode" + ex.ErrorCode);       //通讯异常
             }
+            catch (IOException ex)
+            {
+                onSocketError(this, ex.Message);
+            }
         }
     }
     /// <summary>
-    /// NetStream is closed before the client. Clearing StateObj.workSocket sends any read still in
-    /// flight to the not-connected branch of read_callback.
+    /// StateObj.workSocket is cleared first, so the read still in flight, which closing NetStream
+    /// ends, goes to the not-connected branch of read_callback. NetStream is closed before the client.
     /// </summary>
     public void DisConnect()
     {
+        if (StateObj != null)
+        {
+            StateObj.workSocket = null;
+            StateObj = null;
+        }
         if (NetStream != null)
         {
             NetStream.Close();
@@ -666,11 +691,6 @@ public class clientSocket : TcpClient
         }
         Close();
         Dispose(true);
-        if (StateObj != null)
-        {
-            StateObj.workSocket = null;
-            StateObj = null;
-        }
     }
     private int SendDate(byte[] b)
     {

@@ -11,11 +11,14 @@ using Xunit;
 
 static class Host
 {
-    // As Unity does, an exception thrown on a socket thread is logged and the process goes on.
+    // As Unity does, an exception thrown on a socket thread is logged and the process goes on;
+    // the tests count them, as none should escape the library's callbacks.
+    public static int Unhandled;
+
     [ModuleInitializer]
     internal static void Init()
     {
-        System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(ex => { Console.WriteLine(ex.Message); return true; });
+        System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(ex => { Console.WriteLine(ex.Message); Interlocked.Increment(ref Unhandled); return true; });
     }
 
     public static void WaitFor(Func<bool> done)
@@ -147,16 +150,56 @@ public class SocketTests
     }
 
     [Fact]
-    public async Task SockAsyncConnect_ReportsConnected()
+    public void SockAsyncConnect_ReportsRefused_ThenConnectsOnRetry()
     {
-        using TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        clientSocket sock = new clientSocket("127.0.0.1", Port(listener));
-        TaskCompletionSource<bool> finished = new TaskCompletionSource<bool>();
-        sock.ConnectFinish += (s, ok) => finished.TrySetResult(ok);
+        int port = Port(listener);
+        listener.Stop();
+        clientSocket sock = new clientSocket("127.0.0.1", port);
+        List<bool> finished = new List<bool>();
+        sock.ConnectFinish += (s, ok) => finished.Add(ok);
         sock.SockAsyncConnect();
-        Assert.True(await finished.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        Host.WaitFor(() => finished.Count == 1);
+        listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        sock.SockAsyncConnect();
+        Host.WaitFor(() => finished.Count == 2);
+        Assert.Equal(new[] { false, true }, finished);
         sock.DisConnect();
+        listener.Stop();
+    }
+
+    [Fact]
+    public void SockAsyncConnect_TimesOutOnce_AndAFailureAfterItEscapesNoThread()
+    {
+        // A listener with a full accept queue leaves the next connect pending.
+        using Socket listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        listener.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        listener.Listen(0);
+        EndPoint end = listener.LocalEndPoint;
+        using Socket queued = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        queued.Connect(end);
+        int unhandled = Host.Unhandled;
+        clientSocket sock = new clientSocket("127.0.0.1", ((IPEndPoint)end).Port);
+        List<bool> finished = new List<bool>();
+        sock.ConnectFinish += (s, ok) => finished.Add(ok);
+        clientSocket.ConnectTimeOut = 200;
+        try
+        {
+            sock.SockAsyncConnect();
+            Socket pending = sock.Client;
+            Host.WaitFor(() => finished.Count == 1);
+            listener.Close();
+            Host.WaitFor(() => pending.SafeHandle.IsClosed);
+            Thread.Sleep(200);
+        }
+        finally
+        {
+            clientSocket.ConnectTimeOut = 0;
+        }
+        Assert.Equal(new[] { false }, finished);
+        Assert.Equal(unhandled, Host.Unhandled);
     }
 
     [Fact]
@@ -212,14 +255,23 @@ public class SocketTests
         Assert.Equal(1, beats);
     }
 
-    [Fact]
-    public void CheckSockState_RaisesSocketCloseOncePerDrop()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CheckSockState_RaisesSocketCloseOncePerDrop_AndAResetIsReported(bool reset)
     {
         using TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         var (sock, server) = Connect(listener);
+        int unhandled = Host.Unhandled;
         int closes = 0;
+        List<string> errors = new List<string>();
         sock.SocketClose += s => closes++;
+        sock.SocketError += (s, error) => errors.Add(error);
         sock.CheckSockState();
+        if (reset)
+        {
+            server.LingerState = new LingerOption(true, 0);
+        }
         server.Close();
         Host.WaitFor(() =>
         {
@@ -228,17 +280,21 @@ public class SocketTests
         });
         sock.CheckSockState();
         Assert.Equal(1, closes);
+        Assert.Single(errors);
+        Assert.Equal(unhandled, Host.Unhandled);
     }
 
     [Fact]
-    public void DisConnect_WithAReadInFlight_ClosesAndTheProcessRunsOn()
+    public void DisConnect_WithAReadInFlight_ClosesAndNothingEscapesTheReadCallback()
     {
         using TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         var (sock, server) = Connect(listener);
+        int unhandled = Host.Unhandled;
         sock.DisConnect();
         Thread.Sleep(200);
         Assert.False(sock.Connected);
         Assert.Null(sock.NetStream);
+        Assert.Equal(unhandled, Host.Unhandled);
     }
 
     [Fact]
