@@ -334,9 +334,7 @@ public class clientSocket : TcpClient
 
     private void CheckConnectTime(IAsyncResult Result)
     {
-        ParameterizedThreadStart mParameterThreadStart = new ParameterizedThreadStart(CheckTime);
-        Thread mThread = new Thread(mParameterThreadStart);
-        mThread.Start(Result);
+        new Thread(CheckTime).Start(Result);
     }
 
     private void CheckTime(object obj)
@@ -405,9 +403,7 @@ public class clientSocket : TcpClient
     private bool IsExitApp = false;
     public void OnHeart(int keeptime)
     {
-        ParameterizedThreadStart mParameterThreadStart = new ParameterizedThreadStart(HartTimeOne);
-        Thread mThread = new Thread(mParameterThreadStart);
-        mThread.Start(keeptime);
+        new Thread(HartTimeOne).Start(keeptime);
     }
     public void ExitAPP()
     {
@@ -537,11 +533,11 @@ public class clientSocket : TcpClient
             finishState = 0;
             if (ipAddress != null)
             {
-                lastResult = BeginConnect(ipAddress, Port, new AsyncCallback(AsyncConnect), this);
+                lastResult = BeginConnect(ipAddress, Port, AsyncConnect, this);
             }
             else
             {
-                lastResult = BeginConnect(Address, Port, new AsyncCallback(AsyncConnect), this);
+                lastResult = BeginConnect(Address, Port, AsyncConnect, this);
             }
             if (ConnectTimeOut > 0)
                 CheckConnectTime(lastResult);
