@@ -468,8 +468,6 @@ public class clientSocket : TcpClient
     /// </summary>
     public int HartTimeOne_IOS()
     {
-        int ret = 0;
-        
         int spacetime = 0;
         if (IsInPaying)
             spacetime = GamePayHeartTimeOver;
@@ -483,18 +481,15 @@ public class clientSocket : TcpClient
 
             if (IsExitApp)
             {
-                ret = 1;
-                return ret;
+                return 1;
             }
             if (Client == null)
             {
-                ret = 1;
-                return ret;
+                return 1;
             }
             if (!Connected)
             {
-                ret = 1;
-                return ret;
+                return 1;
             }
             else
             {
@@ -502,7 +497,7 @@ public class clientSocket : TcpClient
                 {
                     HeartEvent();
                 }
-                return ret;
+                return 0;
             }
     }
 
@@ -620,7 +615,6 @@ public class clientSocket : TcpClient
     {
         StateObject so = (StateObject)ar.AsyncState;
         NetworkStream stream = NetStream;
-        int startIndex;
         // Once DisConnect has cleared workSocket (and NetStream), a pending read is only completed
         // here and is not re-armed. A dropped connection's error is reported; the disposed stream
         // left by DisConnect is not an error.
@@ -649,7 +643,7 @@ public class clientSocket : TcpClient
                     DateArrivaCount += 1;
                     // Received bytes are queued before the next read is started, so chunks enter
                     // the queue in arrival order.
-                    startIndex = MessageBuff.Add2Queue(so.buffer, 0, ret);
+                    MessageBuff.Add2Queue(so.buffer, 0, ret);
                     stream.BeginRead(so.buffer, 0, StateObject.BUFFER_SIZE, read_callback, so);
                 }
                 else
@@ -710,8 +704,7 @@ public class clientSocket : TcpClient
         MsgSendOrder += 1;
         if (MsgSendOrder == 30000) MsgSendOrder = 0;
         msg.EncryptMsg(msg);
-        byte[] buff;
-        buff = new byte[MessageDate.MessageHeadSize + msg.MessageSize];
+        byte[] buff = new byte[MessageDate.MessageHeadSize + msg.MessageSize];
         //判断该Socket已经连接到了远程服务器。
         if (!Connected)
         {
